@@ -172,7 +172,7 @@ namespace ModuleMonitorTool
             // at zero.
             Array.Copy(data, 0, receiveData, 0, data.Length);
 
-            byte[] sendData = new byte[9 + dataLength];
+            byte[] sendData = new byte[dataLength];
             int dataIndex = 0;
             // The frame is board address, function 0x10, two address bytes, two count bytes, the
             // payload and then the CRC.

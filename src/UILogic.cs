@@ -133,7 +133,9 @@ internal static class ApplicationConfiguration
         // changed after that.
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
+#if NET
         // SystemAware scales to the DPI in effect at startup rather than adjusting per monitor.
         Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
     }
 }
