@@ -119,7 +119,7 @@ namespace ModuleMonitorTool
             sendData[dataIndex++] = 0x00;
             // This reads 146 bytes starting at address 0, which ends at address 145. The PD
             // reading at 146 is not included and needs ReadPdVol.
-            int bufferLength = DataReg.DATA_TOTAL_LEN;
+            int bufferLength = DATA_TOTAL_LEN;
             // The length is sent high byte first. For example, 146 = 0x0092 is sent as 0x00, 0x92.
             sendData[dataIndex++] = (byte)((bufferLength >> 8) & 0xff);
             sendData[dataIndex++] = (byte)((bufferLength) & 0xff);
@@ -166,11 +166,11 @@ namespace ModuleMonitorTool
             // registerCount is used as a byte count here and below, not as a count of 16-bit
             // registers.
             int dataLength = 8 + registerCount;
-            byte[] receiveData = new byte[dataLength];
+            byte[] payload = new byte[dataLength];
             // The data can be up to 8 bytes longer than registerCount because of the 8 bytes of
             // slack. A longer data array makes Array.Copy throw, and a shorter one leaves its tail
             // at zero.
-            Array.Copy(data, 0, receiveData, 0, data.Length);
+            Array.Copy(data, 0, payload, 0, data.Length);
 
             byte[] sendData = new byte[dataLength];
             int dataIndex = 0;
@@ -187,7 +187,7 @@ namespace ModuleMonitorTool
             // Only the first registerCount bytes of data are sent, so extra bytes in the slack
             // never reach the module.
             for (int i = 0; i < registerCount; i++)
-                sendData[dataIndex++] = receiveData[i];
+                sendData[dataIndex++] = payload[i];
 
             ushort crc16 = Crc16Check(sendData, dataIndex);
             sendData[dataIndex++] = (byte)((crc16 >> 8) & 0xff);
@@ -208,7 +208,7 @@ namespace ModuleMonitorTool
             // 1.0f goes out as 3F 80 00 00. dataLen should be 4 to carry all of it.
             if (BitConverter.IsLittleEndian)
                 Array.Reverse(data);
-            return WriteSingleRegData(address, dataLen, data); ;
+            return WriteSingleRegData(address, dataLen, data);
         }
         /// <summary>
         /// 字符串转换为数据写指令
