@@ -98,7 +98,7 @@ public class MainForm : Form
                     row.Box.Text = memory[row.Address].ToString();
                 else if (row.Size == 4)
                 {
-                    // 高字节在前，与 WriteFloatRegData 相反
+                    // 高字节在前，与 WriteFloatRegData 相同
                     byte[] data = new byte[4];
                     Array.Copy(memory, row.Address, data, 0, 4);
                     if (BitConverter.IsLittleEndian)

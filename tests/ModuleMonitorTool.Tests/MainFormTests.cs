@@ -8,7 +8,7 @@ using Xunit;
 namespace ModuleMonitorTool.Tests;
 
 /// <summary>
-/// The jobs through the main window, against the stand-in module on MODULE_PORT (stubs/virtual-module.sh).
+/// What a user does through the main window, against the stand-in module on MODULE_PORT (stubs/virtual-module.sh).
 /// </summary>
 public sealed class MainFormTests : IDisposable
 {
